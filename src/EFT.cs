@@ -36,7 +36,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         {
             get
             {
-                return eam.GetSettingsService().GetValueBool(SettingType.SmartPOS_PrintReceipt);
+                return eam.GetSettingsService().GetValueBool(SettingType.AutoPrint);
             }
         }
 

@@ -20,7 +20,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         {
             get
             {
-                return this.settingsService.GetValueBool(SettingType.SignatureRequired);
+                return this.settingsService.GetValueBool(SettingType.RequireSignature);
             }
         }
         #endregion
