@@ -134,7 +134,7 @@ namespace MelveDex.Domain.EFT
 
     public class TransactionResponse
     {
-        public TransactionType TransactionType { get; set; }
+        public TransactionType TransactionType { get; set; } = TransactionType.Undefined;
         public AuthorizationStatus AuthorizationStatus { get; set; }
         public ResultCode ResultCode { get; set; }
         public AmountBreakdown AmountBreakdown { get; } = new AmountBreakdown();

@@ -260,12 +260,13 @@ namespace EU.Nets.Lab.Smartpos.Sdk.Utility.Printer
         }
 
         /// <summary>
-        /// Null when there is nothing to print: no payload, or no status.
+        /// Null when there is nothing to print: no payload, or no status (none, or NoResult).
         /// </summary>
         public static ISlipPrinter GetInstance(IResultPayload payload, Context context, bool isCopy, Locale locale)
         {
             object status = (payload as PaymentResult)?.Status ?? (object)(payload as RefundResult)?.Status;
-            return status == null ? null : new CsharpSlipPrinter((ResultPayload)payload, isCopy, locale);
+            return status == null || status == PaymentStatus.NoResult || status == RefundStatus.NoResult
+                ? null : new CsharpSlipPrinter((ResultPayload)payload, isCopy, locale);
         }
 
         public string GetPaymentSlip() { return Slip(null, false); }
