@@ -249,12 +249,14 @@ namespace EU.Nets.Lab.Smartpos.Sdk.Utility.Printer
     public sealed class CsharpSlipPrinter : ISlipPrinter
     {
         private ResultPayload payload;
+        private readonly object status;
         private readonly bool isCopy;
         private readonly CultureInfo culture;
 
-        private CsharpSlipPrinter(ResultPayload payload, bool isCopy, Locale locale)
+        private CsharpSlipPrinter(ResultPayload payload, object status, bool isCopy, Locale locale)
         {
             this.payload = payload;
+            this.status = status;
             this.isCopy = isCopy;
             this.culture = CultureInfo.GetCultureInfo(locale.ToLanguageTag());
         }
@@ -266,7 +268,7 @@ namespace EU.Nets.Lab.Smartpos.Sdk.Utility.Printer
         {
             object status = (payload as PaymentResult)?.Status ?? (object)(payload as RefundResult)?.Status;
             return status == null || status == PaymentStatus.NoResult || status == RefundStatus.NoResult
-                ? null : new CsharpSlipPrinter((ResultPayload)payload, isCopy, locale);
+                ? null : new CsharpSlipPrinter((ResultPayload)payload, status, isCopy, locale);
         }
 
         public string GetPaymentSlip() { return Slip(null, false); }
@@ -294,7 +296,7 @@ namespace EU.Nets.Lab.Smartpos.Sdk.Utility.Printer
             long amount = refund != null ? refund.Data.TotalAmount : payment.Data.Amount;
             string currency = refund != null ? refund.Data.Currency : payment.Data.Currency;
             lines.Add("Amount: " + (amount / 100m).ToString("N2", culture) + " " + currency);
-            lines.Add("Status: " + (refund != null ? refund.Status.ToString() : payment.Status.ToString()));
+            lines.Add("Status: " + status);
             if (payload.Aux.TryGetValue("receipt", out AuxValue card) && card is AuxMap cardMap)
             {
                 foreach (string key in new[] { "applicationLabel", "PAN", "expiry" })
