@@ -140,13 +140,15 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         /// <param name="isCopy">when true, marks the receipt(print) as a copy of the original print</param>
         internal void PrintReceipt(EU.Nets.Lab.Smartpos.Sdk.Payload.IResultPayload resultPayload, bool isCopy = false)
         {
+            EU.Nets.Lab.Smartpos.Sdk.Utility.Printer.ISlipPrinter printer = null;
+
             try
             {
                 PluginLogger.Log(MelveDex.Domain.LoggingLevel.Verbose, "PrintReceipt()");
 
                 // The US locale is fixed here, so slip formatting does not follow the device
                 // locale.
-                EU.Nets.Lab.Smartpos.Sdk.Utility.Printer.ISlipPrinter printer = EU.Nets.Lab.Smartpos.Sdk.Utility.Printer.CsharpSlipPrinter.GetInstance(resultPayload, AppContext, isCopy, Java.Util.Locale.Us);
+                printer = EU.Nets.Lab.Smartpos.Sdk.Utility.Printer.CsharpSlipPrinter.GetInstance(resultPayload, AppContext, isCopy, Java.Util.Locale.Us);
 
                 if (null != printer)
                 {
@@ -157,12 +159,10 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                     {
                         printer.PrintMerchantRefundSlip(SignatureRequired);
                         printer.PrintCustomerRefundSlip();
-                        printer.Free();
                     }
                     else if (resultPayload is EU.Nets.Lab.Smartpos.Sdk.Payload.PaymentResult)
                     {
                         printer.PrintPaymentSlip();
-                        printer.Free();
                     }
                 }
             }
@@ -170,6 +170,10 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             {
                 // Print errors are only logged and never reach the caller.
                 PluginLogger.Log(MelveDex.Domain.LoggingLevel.Error, "Could not print receipts: " + ex.Message);
+            }
+            finally
+            {
+                printer?.Free();
             }
         }
         #endregion

@@ -395,9 +395,11 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                     response.CustomerReceipt = GetStringAsReceipt(printer.GetPaymentSlip());
                     response.CustomerReceipt.ReceiptType = ReceiptType.Customer;
 
-                    response.MerchantReceipt = response.CustomerReceipt;
+                    response.MerchantReceipt = GetStringAsReceipt(printer.GetPaymentSlip());
                     response.MerchantReceipt.ReceiptType = ReceiptType.Merchant;
                 }
+
+                printer.Free();
             }
         }
         /// <summary>

@@ -123,10 +123,7 @@ namespace MelveDex.Domain.EFT
         public string CardIssuer { get; set; }
     }
 
-    /// <summary>
-    /// A value type: a copy shares its lines but keeps its own ReceiptType.
-    /// </summary>
-    public struct Receipt
+    public class Receipt
     {
         public ReceiptType ReceiptType { get; set; }
         public List<string> Lines { get; set; }
@@ -142,9 +139,8 @@ namespace MelveDex.Domain.EFT
         public CardDetails CardDetails { get; set; }
         public EFTVerificationMethod VerificationMethod { get; set; }
         public string EftMessage { get; set; }
-        // Fields, not properties, so that the plug-in can set ReceiptType on them in place.
-        public Receipt CustomerReceipt;
-        public Receipt MerchantReceipt;
+        public Receipt CustomerReceipt { get; set; } = new Receipt();
+        public Receipt MerchantReceipt { get; set; } = new Receipt();
     }
 
     /// <summary>
