@@ -392,10 +392,12 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                 else if (resultPayload is EU.Nets.Lab.Smartpos.Sdk.Payload.PaymentResult)
                 {
                     // using customer receipt - not combined
-                    response.CustomerReceipt = GetStringAsReceipt(printer.GetPaymentSlip());
+                    string paymentReceipt = printer.GetPaymentSlip();
+
+                    response.CustomerReceipt = GetStringAsReceipt(paymentReceipt);
                     response.CustomerReceipt.ReceiptType = ReceiptType.Customer;
 
-                    response.MerchantReceipt = GetStringAsReceipt(printer.GetPaymentSlip());
+                    response.MerchantReceipt = GetStringAsReceipt(paymentReceipt);
                     response.MerchantReceipt.ReceiptType = ReceiptType.Merchant;
                 }
 
