@@ -66,7 +66,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             // The POS transaction id travels in aux under "LSTransactionID". The response handlers
             // read the same key back to fill Ids.TransactionId, so both sides must use the same
             // key.
-            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict("LSTransactionID", request.TransactionId);
+            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict(AuxKeys.LSTransactionID, request.TransactionId);
 
             EU.Nets.Lab.Smartpos.Sdk.Payload.PaymentData.Builder builder = new EU.Nets.Lab.Smartpos.Sdk.Payload.PaymentData.Builder();
             // A fresh random UUID is made on every call, so sending the same request again creates
@@ -89,7 +89,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         {
             long amount = RequestHandler.FormatRequestAmount(request.AmountBreakdown.TotalAmount);
 
-            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict("LSTransactionID", request.TransactionId);
+            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict(AuxKeys.LSTransactionID, request.TransactionId);
 
             // refund uses a custom data object
             EU.Nets.Lab.Smartpos.Sdk.Payload.RefundData.Builder builder = new EU.Nets.Lab.Smartpos.Sdk.Payload.RefundData.Builder();
@@ -113,7 +113,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         {
             long amount = RequestHandler.FormatRequestAmount(request.AmountBreakdown.TotalAmount);
 
-            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict("LSTransactionID", request.TransactionId);
+            Dictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> auxData = RequestHandler.CreateAuxDict(AuxKeys.LSTransactionID, request.TransactionId);
 
             // refund uses a custom data object
             EU.Nets.Lab.Smartpos.Sdk.Payload.RefundData.Builder builder = new EU.Nets.Lab.Smartpos.Sdk.Payload.RefundData.Builder();
@@ -209,7 +209,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                 // The terminal's UUID goes into EFTTransactionId, while TransactionId comes back
                 // from the aux data sent with the request.
                 response.Ids.EFTTransactionId = result.Uuid.ToString(); // this is the ID of the payment in Paymentterminal (not the ID received at tapping)
-                response.Ids.TransactionId = ResponseHandler.GetStringByKey(result.Data.Aux, "LSTransactionID");
+                response.Ids.TransactionId = ResponseHandler.GetStringByKey(result.Data.Aux, AuxKeys.LSTransactionID);
                 response.Ids.TransactionDateTime = ResponseHandler.GetDateTime(result.EpochTimestamp);
 
                 response.AuthorizationStatus = ResponseHandler.GetAuthorizationStatus(result.Status, result.Method);
@@ -251,7 +251,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                 response.AmountBreakdown.CurrencyCode = MelveDex.Core.CurrencyCodeService.Instance.GetCurrencyCode(result.Data.Currency);
 
                 response.Ids.EFTTransactionId = result.Uuid.ToString(); // this is the ID of the payment in Paymentterminal (not the ID received at tapping)
-                response.Ids.TransactionId = ResponseHandler.GetStringByKey(result.Data.Aux, "LSTransactionID");
+                response.Ids.TransactionId = ResponseHandler.GetStringByKey(result.Data.Aux, AuxKeys.LSTransactionID);
                 response.Ids.TransactionDateTime = ResponseHandler.GetDateTime(result.EpochTimestamp);
 
                 response.AuthorizationStatus = ResponseHandler.GetAuthorizationStatus(result.Status, result.Method);
@@ -298,7 +298,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                 {
                     // This is caught by the handler below, so callers see Fail rather than
                     // EFTUnavailable.
-                    throw new EFTException(EFTException.EFTErrorCode.EFTUnavailable, "Unable to fetch last transaction.");
+                    throw new EFTException(EFTException.EFTErrorCode.EFTUnavailable, ErrorMessages.LastTransactionFail);
                 }
             }
             catch (System.Exception ex)
@@ -332,13 +332,13 @@ namespace MelveDex.Plugin.Nets.SmartPOS
 
             if (resultPayload.Aux != null)
             {
-                rawReceiptDictionary = ResponseHandler.GetAuxDictionaryByKey(resultPayload.Aux, "raw");
-                receiptDictionary = ResponseHandler.GetAuxDictionaryByKey(resultPayload.Aux, "receipt");
+                rawReceiptDictionary = ResponseHandler.GetAuxDictionaryByKey(resultPayload.Aux, AuxKeys.Raw);
+                receiptDictionary = ResponseHandler.GetAuxDictionaryByKey(resultPayload.Aux, AuxKeys.Receipt);
 
                 // "cause" is taken only for the End result code. It takes priority, because
                 // "status_details" below is used only when EftMessage is still empty.
                 if (response.ResultCode == ResultCode.End)
-                    response.EftMessage = ResponseHandler.GetStringByKey(resultPayload.Aux, "cause");
+                    response.EftMessage = ResponseHandler.GetStringByKey(resultPayload.Aux, AuxKeys.Cause);
             }
 
             // Card details come only from the "receipt" sub-map. Transaction type and verification
@@ -351,7 +351,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             {
 
                 if (string.IsNullOrEmpty(response.EftMessage))
-                    response.EftMessage = GetStringByKey(rawReceiptDictionary, "status_details");
+                    response.EftMessage = GetStringByKey(rawReceiptDictionary, AuxKeys.StatusDetails);
 
                 response.TransactionType = ResponseHandler.GetTransactionType(rawReceiptDictionary);
                 response.VerificationMethod = ResponseHandler.GetVerificationMethod(rawReceiptDictionary);
@@ -484,10 +484,10 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         {
             // A missing key yields an empty string, so the lowercasing is safe and the result is
             // Unknown.
-            switch (ResponseHandler.GetStringByKey(rawReceiptDictionary, "type").ToLower())
+            switch (ResponseHandler.GetStringByKey(rawReceiptDictionary, AuxKeys.Type).ToLower())
             {
-                case "sale": return TransactionType.Purchase;
-                case "refund": return TransactionType.Refund;
+                case NetsStrings.SALE: return TransactionType.Purchase;
+                case NetsStrings.REFUND: return TransactionType.Refund;
                 default: return TransactionType.Unknown;
             }
         }
@@ -500,10 +500,10 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             IDictionary<string, EU.Nets.Lab.Smartpos.Sdk.Payload.AuxValue> rawReceiptDictionary)
         {
             // A missing key, or a value that is not AuxBoolean, reads as false.
-            bool isOnlinePinRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, "is_online_pin");
-            bool isOfflinePinRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, "is_offline_pin");
-            bool isSignatureRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, "is_signature_required");
-            bool isContactless = ResponseHandler.GetBoolByKey(rawReceiptDictionary, "is_contactless");
+            bool isOnlinePinRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, AuxKeys.IsOnlinePIN);
+            bool isOfflinePinRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, AuxKeys.IsOfflinePIN);
+            bool isSignatureRequired = ResponseHandler.GetBoolByKey(rawReceiptDictionary, AuxKeys.IsSignature);
+            bool isContactless = ResponseHandler.GetBoolByKey(rawReceiptDictionary, AuxKeys.IsContactless);
 
             // Online PIN is checked before offline PIN, and each is checked together with
             // signature first. Contactless without any other flag maps to Passed, and no flags at
@@ -533,9 +533,9 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             // Any missing key leaves that field as an empty string rather than null.
             CardDetails cardDetails = new CardDetails
             {
-                CardNumber = ResponseHandler.GetStringByKey(receiptDictionary, "PAN"),
-                CardExpiryDate = ResponseHandler.GetStringByKey(receiptDictionary, "expiry"),
-                CardIssuer = ResponseHandler.GetStringByKey(receiptDictionary, "applicationLabel"),
+                CardNumber = ResponseHandler.GetStringByKey(receiptDictionary, AuxKeys.PAN),
+                CardExpiryDate = ResponseHandler.GetStringByKey(receiptDictionary, AuxKeys.Expiry),
+                CardIssuer = ResponseHandler.GetStringByKey(receiptDictionary, AuxKeys.ApplicationLabel),
             };
 
             return cardDetails;
