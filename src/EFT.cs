@@ -197,17 +197,17 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                         // failure still turns the whole call into an exception.
                         if (printReceipt)
                         {
-                            var paymentResult = transactionPayload as PaymentResult;
-                            if (paymentResult != null)
+                            var lastPaymentResult = transactionPayload as PaymentResult;
+                            if (lastPaymentResult != null)
                             {
-                                eam.PrintReceipt(paymentResult, true);
+                                eam.PrintReceipt(lastPaymentResult, true);
                             }
                             else
                             {
-                                var refundData = transactionPayload as RefundResult;
-                                if (refundData != null)
+                                var lastRefundResult = transactionPayload as RefundResult;
+                                if (lastRefundResult != null)
                                 {
-                                    eam.PrintReceipt(refundData, true);
+                                    eam.PrintReceipt(lastRefundResult, true);
                                 }
                             }
                         }
@@ -216,34 +216,34 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                     case 1:
                         // Gets null when the last stored request was a refund or void, for example
                         // when a refund was started before this purchase's response came back.
-                        var paymentResult1 = LegacyClient.ExtractPaymentResult(intent, response.ResultCode, TryGetOriginalPaymentData());
-                        PluginLogger.Log(LoggingLevel.Debug, $"PaymentResult: " + paymentResult1?.ToString());
+                        var paymentResult = LegacyClient.ExtractPaymentResult(intent, response.ResultCode, TryGetOriginalPaymentData());
+                        PluginLogger.Log(LoggingLevel.Debug, $"PaymentResult: " + paymentResult?.ToString());
 
-                        if (paymentResult1 != null)
+                        if (paymentResult != null)
                         {
-                            transactionResponse = ResponseHandler.ConstructPurchaseResponse(paymentResult1, false);
-                            lastResultPayload = paymentResult1;
+                            transactionResponse = ResponseHandler.ConstructPurchaseResponse(paymentResult, false);
+                            lastResultPayload = paymentResult;
                         }
                         if (printReceipt)
                         {
-                            eam.PrintReceipt(paymentResult1, false);
+                            eam.PrintReceipt(paymentResult, false);
                         }
                         break;
 
                     case 2:
                     case 3:
                         // Voids land here as well, since they were sent as refund intents.
-                        var refundData1 = LegacyClient.ExtractRefundResult(intent, response.ResultCode, TryGetOriginalRefundData());
-                        PluginLogger.Log(LoggingLevel.Debug, $"RefundResult: " + refundData1?.ToString());
+                        var refundResult = LegacyClient.ExtractRefundResult(intent, response.ResultCode, TryGetOriginalRefundData());
+                        PluginLogger.Log(LoggingLevel.Debug, $"RefundResult: " + refundResult?.ToString());
 
-                        if (refundData1 != null)
+                        if (refundResult != null)
                         {
-                            transactionResponse = ResponseHandler.ConstructRefundResponse(refundData1, false);
-                            lastResultPayload = refundData1;
+                            transactionResponse = ResponseHandler.ConstructRefundResponse(refundResult, false);
+                            lastResultPayload = refundResult;
                         }
                         if (printReceipt)
                         {
-                            eam.PrintReceipt(refundData1, false);
+                            eam.PrintReceipt(refundResult, false);
                         }
                         break;
 

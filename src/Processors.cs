@@ -550,14 +550,14 @@ namespace MelveDex.Plugin.Nets.SmartPOS
             // Android's NewLine is "\n". A null slip gives an empty Receipt instead of throwing.
             string[] receiptLines = receiptText?.Split(System.Environment.NewLine);
 
-            Receipt response = new Receipt();
+            Receipt receipt = new Receipt();
 
             foreach (string receiptLine in receiptLines ?? new string[0])
             {
-                MelveDex.Core.ReceiptService.CreateLine(receiptLine, ref response);
+                MelveDex.Core.ReceiptService.CreateLine(receiptLine, ref receipt);
             }
 
-            return response;
+            return receipt;
         }
         /// <summary>
         /// fetches formatted date and time from epoch in unix timestamp
