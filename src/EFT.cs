@@ -266,12 +266,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         /// </summary>
         private PaymentData TryGetOriginalPaymentData()
         {
-            var paymentData = originalTransactionData as PaymentData;
-            if (paymentData != null)
-            {
-                return paymentData;
-            }
-            return null;
+            return originalTransactionData as PaymentData;
         }
 
         /// <summary>
@@ -279,12 +274,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
         /// </summary>
         private RefundData TryGetOriginalRefundData()
         {
-            var refundData = originalTransactionData as RefundData;
-            if (refundData != null)
-            {
-                return refundData;
-            }
-            return null;
+            return originalTransactionData as RefundData;
         }
 
         /// <summary>

@@ -21,9 +21,7 @@ namespace MelveDex.Plugin.Nets.SmartPOS
                 throw new EFTArgumentException(EFTException.EFTErrorCode.InvalidArgument, ParamName.AMOUNT, "Invalid TotalAmount");
             if (request.AmountBreakdown.TaxAmount > decimal.MaxValue)
                 throw new EFTArgumentException(EFTException.EFTErrorCode.InvalidArgument, ParamName.TAX, "Invalid TaxAmount");
-            // The two sides are compared by their underlying numbers, so this depends on the
-            // numeric value of CurrencyCode.Invalid.
-            if ((int)request.AmountBreakdown.CurrencyCode == (int)CurrencyCode.Invalid)
+            if (request.AmountBreakdown.CurrencyCode == CurrencyCode.Invalid)
                 throw new EFTArgumentException(EFTException.EFTErrorCode.InvalidArgument, ParamName.CURRENCY, "Invalid Currency");
         }
     }
